@@ -106,6 +106,7 @@ namespace OnlineBackUpE
             if (Obj.GetRegistry()=="Success")
             {
                 getDriveSettings();   
+                WriteToFile("Settings: BackupPath " + BakUpFolder + ", BackupTime " + BackUpTime1 + " / " + BackUpTime2 + ", OnlineBackup " + OnlineBackupStatus);
                 timer1.Enabled = true;
                 bool net = checkNetwork();
                 if (net == true)

@@ -1,0 +1,82 @@
+using System;
+using System.Collections.Generic;
+using System.Configuration;
+using System.Data.SqlClient;
+using System.IO;
+using System.Reflection;
+using System.Windows.Forms;
+using OnlineBackUpE.Class;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace OnlineBackUpE.Tests
+{
+    //Test data through the SQL Server stand-in, and the form driven as the program drives it
+    public static class Harness
+    {
+        public const string Server = "127.0.0.1,11433";
+
+        public static void Sql(string database, string sql)
+        {
+            SqlConnectionStringBuilder builder = new SqlConnectionStringBuilder(ConfigurationManager.ConnectionStrings["GoogleDrive"].ConnectionString);
+            builder.DataSource = Server;
+            builder.InitialCatalog = database;
+            using (SqlConnection con = new SqlConnection(builder.ConnectionString))
+            {
+                con.Open();
+                new SqlCommand(sql, con).ExecuteNonQuery();
+            }
+        }
+
+        //A registered organisation (id 1001) with its settings; modules are added by each test
+        public static void Settings(string liveServer = "TRUE", bool registered = true, string onlineBackupStatus = "N")
+        {
+            DButil util = new DButil();
+            Sql("GoogleDrive", "DROP TABLE IF EXISTS Registry; DROP TABLE IF EXISTS DriveSettings; DROP TABLE IF EXISTS Modules; DROP TABLE IF EXISTS ModuleSettings; DROP TABLE IF EXISTS MonthlyBackUp; DROP TABLE IF EXISTS WeeklyBackUp;");
+            Sql("GoogleDrive", File.ReadAllText("Schema.sql"));
+            Sql("GoogleDrive", "INSERT INTO Registry VALUES ('LIVE_SERVER', '" + liveServer + "', ''); INSERT INTO Registry VALUES ('URL', '127.0.0.1:18080', 'URL');"
+                + "INSERT INTO DriveSettings VALUES (1, 'Backup', 7, 12, 4, '02:00', '14:00', '" + onlineBackupStatus + "', NULL);");
+            if (registered)
+            {
+                Sql("GoogleDrive", "INSERT INTO Registry VALUES ('" + util.Encrypt("ORG_ID") + "', '" + util.Encrypt("1001") + "', '" + util.Encrypt("ORGANISATION_ID") + "')");
+            }
+        }
+
+        public static void Module(int moduleId, string driveFolder, string activeStatus = "Y")
+        {
+            Sql("GoogleDrive", "INSERT INTO ModuleSettings VALUES (" + moduleId + ", " + moduleId + ", '" + driveFolder + "', '', '" + Server + "', '" + activeStatus + "', 1)");
+        }
+
+        public static object Field(object target, string name)
+        {
+            return target.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(target);
+        }
+
+        //Runs the form as Program does; closes each MessageBox (its text is returned) and, once loaded, the form after onLoaded
+        public static List<string> Run(frmGoogleUpload form, Action onLoaded)
+        {
+            List<string> messages = new List<string>();
+            Timer timer = new Timer { Interval = 200 };
+            timer.Tick += (s, e) =>
+            {
+                foreach (Form open in Application.OpenForms)
+                {
+                    if (open.GetType().Name == "MessageBoxForm")
+                    {
+                        messages.Add((string)Field(open, "msgbox_text"));
+                        open.Close();
+                        return;
+                    }
+                }
+                timer.Stop();
+                onLoaded();
+                form.Close();
+            };
+            timer.Start();
+            Application.Run(form);
+            timer.Dispose();
+            return messages;
+        }
+    }
+}
