@@ -730,7 +730,7 @@ namespace OnlineBackUpE
             DBName = DBName + words[0].Remove(0, 2) + words[1].Remove(0, 2);
             DBobj.getSqlConnection(SQlServerName, DBName);
             DBobj.Backup(BakFolder, DBName);
-            string schoolDb = BakFolder + "\\" + DBName + ".Bak";
+            string schoolDb = BakFolder + "\\" + DBName + ".bak";
             qry = "SELECT Description FROM AcademicYear WHERE AcademicYearID = (SELECT MAX(AcademicYearID)-1 FROM AcademicYear);";
             SqlDataReader rdr1 = DBobj.SelectQry(qry, SQlServerName, "Register");
             while (rdr1.Read())
@@ -760,7 +760,7 @@ namespace OnlineBackUpE
                         string DBName = dr["DatabaseName"].ToString();
                         DBobj.getSqlConnection(SQlServerName, DBName);
                         DBobj.Backup(BakFolder, DBName);
-                        string Yfile = BakFolder + "\\" + DBName + ".Bak";
+                        string Yfile = BakFolder + "\\" + DBName + ".bak";
                         await Zip(Yfile, DBName);
                        await  findCompanyYear();
 
@@ -792,7 +792,7 @@ namespace OnlineBackUpE
                         string DBName = dr["DatabaseName"].ToString();
                         DBobj.getSqlConnection(SQlServerName, DBName);
                         DBobj.Backup(BakFolder, DBName);
-                        string Yfile = BakFolder + "\\" + DBName + ".Bak";
+                        string Yfile = BakFolder + "\\" + DBName + ".bak";
                         await Zip(Yfile, DBName);
                         await findCompanyYear();
                         
@@ -816,7 +816,7 @@ namespace OnlineBackUpE
                 {
                     string DBName = dr["DatabaseName"].ToString();
                     DBobj.Backup(BakFolder, DBName);
-                    string Yfile = BakFolder + "\\" + DBName + ".Bak";
+                    string Yfile = BakFolder + "\\" + DBName + ".bak";
                     qry = "SELECT DatabaseName FROM FinancialYear where DatabaseID= (SELECT MAX(DatabaseID)-1 FROM FinancialYear)";
                     DataTable tblName = DBobj.gettable(qry);
                     if (tblName != null)
@@ -877,7 +877,7 @@ namespace OnlineBackUpE
             DBobj.getSqlConnection(SQlServerName, CurrentDbName);
             DBobj.Backup(BakFolder, CurrentDbName);
 
-            CurrentDbPath = BakFolder + "\\" + CurrentDbName + ".Bak";
+            CurrentDbPath = BakFolder + "\\" + CurrentDbName + ".bak";
 
             qry = "SELECT DBName FROM AcademicYear WHERE AcademicYearID = (SELECT MAX(AcademicYearID)-1 FROM AcademicYear);";
 

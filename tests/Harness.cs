@@ -48,6 +48,18 @@ namespace OnlineBackUpE.Tests
             Sql("GoogleDrive", "INSERT INTO ModuleSettings VALUES (" + moduleId + ", " + moduleId + ", '" + driveFolder + "', '', '" + Server + "', '" + activeStatus + "', 1)");
         }
 
+        //The tables and rows that the modules' queries read: School 2026-2027, Accounts company ACME, Store company SHOP, Private College PVT2627
+        public static void ModuleDatabases()
+        {
+            Sql("Register", "DROP TABLE IF EXISTS AcademicYear; CREATE TABLE AcademicYear (AcademicYearID INT, Description NVARCHAR(20)); INSERT INTO AcademicYear VALUES (1, '2025-2026'), (2, '2026-2027');");
+            Sql("COMPANY", "DROP TABLE IF EXISTS Company; CREATE TABLE Company (DatabaseName NVARCHAR(50), CompanyType NVARCHAR(10), Name NVARCHAR(50)); INSERT INTO Company VALUES ('ACME', 'A', 'Acme Ltd'), ('SHOP', 'STORE', 'Shop');");
+            Sql("ACME", "DROP TABLE IF EXISTS FinancialYear; CREATE TABLE FinancialYear (DatabaseID INT, DatabaseName NVARCHAR(50)); INSERT INTO FinancialYear VALUES (1, 'ACME2526'), (2, 'ACME2627');");
+            Sql("ACME2627", "SELECT 1");
+            Sql("SHOP", "DROP TABLE IF EXISTS FinancialYear; CREATE TABLE FinancialYear (DatabaseID INT, DatabaseName NVARCHAR(50)); INSERT INTO FinancialYear VALUES (1, 'SHOP2627');");
+            Sql("SHOP2627", "SELECT 1");
+            Sql("PRIVATECOLLEGEREGISTER", "DROP TABLE IF EXISTS AcademicYear; CREATE TABLE AcademicYear (AcademicYearID INT, DBName NVARCHAR(50)); INSERT INTO AcademicYear VALUES (1, 'PVT2526'), (2, 'PVT2627');");
+        }
+
         public static object Field(object target, string name)
         {
             return target.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(target);
