@@ -325,7 +325,7 @@ namespace OnlineBackUpE
                             foreach (FileInfo file in Files)
                             {
 
-                                clsAmazonS3.uploadFilestoAmazonS3(createAmazonFolder, NetFailID, (NetBakPath + "\\" + file.Name),file.Name, "NetworkError", moduleName, companyName);
+                                clsAmazonS3.uploadFilestoAmazonS3(createAmazonFolder, NetFailID, file.FullName,file.Name, "NetworkError", moduleName, companyName);
                             }
                             //This activity is to delete files that are uploaded.
                             foreach (FileInfo files in d.GetFiles())
@@ -626,7 +626,7 @@ namespace OnlineBackUpE
             try
             {
                 using (var client = new WebClient())
-                using (client.OpenRead("http://clients3.google.com/generate_204"))
+                using (client.OpenRead(System.Configuration.ConfigurationManager.AppSettings["NetworkCheckURL"]))
                 {
                     WriteToFile("Checking NetWork: True");
                     return true;

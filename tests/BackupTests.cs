@@ -52,6 +52,7 @@ namespace OnlineBackUpE.Tests
             Harness.Settings(onlineBackupStatus: "N");
             Harness.Module(4, "College", "N");
             Harness.Module(5, "Library");
+            Harness.EmptyBucket();
             frmGoogleUpload form = new frmGoogleUpload();
 
             form.process().Wait();
@@ -59,6 +60,7 @@ namespace OnlineBackUpE.Tests
             Assert.False(form.OnlineBackupStatus);
             Assert.False(File.Exists(form.ZipBackUp + "\\College.Zip"));
             Assert.True(File.Exists(form.ZipBackUp + "\\Library.Zip"));
+            Assert.Empty(Harness.Keys());
         }
     }
 }

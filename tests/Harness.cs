@@ -4,7 +4,10 @@ using System.Configuration;
 using System.Data.SqlClient;
 using System.IO;
 using System.Reflection;
+using System.Linq;
 using System.Windows.Forms;
+using Amazon.S3;
+using Amazon.S3.Model;
 using OnlineBackUpE.Class;
 using Xunit;
 
@@ -58,6 +61,32 @@ namespace OnlineBackUpE.Tests
             Sql("SHOP", "DROP TABLE IF EXISTS FinancialYear; CREATE TABLE FinancialYear (DatabaseID INT, DatabaseName NVARCHAR(50)); INSERT INTO FinancialYear VALUES (1, 'SHOP2627');");
             Sql("SHOP2627", "SELECT 1");
             Sql("PRIVATECOLLEGEREGISTER", "DROP TABLE IF EXISTS AcademicYear; CREATE TABLE AcademicYear (AcademicYearID INT, DBName NVARCHAR(50)); INSERT INTO AcademicYear VALUES (1, 'PVT2526'), (2, 'PVT2627');");
+        }
+
+        //As getWebStatus's online branch sets it
+        public static frmGoogleUpload FormWithOrgId()
+        {
+            frmGoogleUpload form = new frmGoogleUpload();
+            DButil util = new DButil();
+            string registry = (string)typeof(frmGoogleUpload).GetMethod("getRegistry", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(form, new object[] { util.Encrypt("ORG_ID"), util.Encrypt("ORGANISATION_ID") });
+            typeof(frmGoogleUpload).GetField("org_id", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(form, util.Decrypt(registry));
+            return form;
+        }
+
+        public static readonly AmazonS3Client S3 = new clsAWS_S3().getS3Client();
+        public static readonly string Bucket = ConfigurationManager.AppSettings["AWSBucketName"];
+
+        public static List<string> Keys()
+        {
+            return S3.ListObjectsV2(new ListObjectsV2Request { BucketName = Bucket }).S3Objects.Select(o => o.Key).OrderBy(k => k).ToList();
+        }
+
+        public static void EmptyBucket()
+        {
+            foreach (string key in Keys())
+            {
+                S3.DeleteObject(Bucket, key);
+            }
         }
 
         public static object Field(object target, string name)
