@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Configuration;
-using System.Data.SqlClient;
 using System.IO;
 using System.Reflection;
 using System.Linq;
@@ -22,14 +21,7 @@ namespace OnlineBackUpE.Tests
 
         public static void Sql(string database, string sql)
         {
-            SqlConnectionStringBuilder builder = new SqlConnectionStringBuilder(ConfigurationManager.ConnectionStrings["GoogleDrive"].ConnectionString);
-            builder.DataSource = Server;
-            builder.InitialCatalog = database;
-            using (SqlConnection con = new SqlConnection(builder.ConnectionString))
-            {
-                con.Open();
-                new SqlCommand(sql, con).ExecuteNonQuery();
-            }
+            new ClsDataBaseFunctions().SelectQry(sql, Server, database).Close();
         }
 
         //A registered organisation (id 1001) with its settings; modules are added by each test
