@@ -45,8 +45,8 @@ namespace OnlineBackUpE.Tests
             Assert.Empty(Directory.GetFiles(folder));
 
             File.WriteAllText(folder + "/Old.Zip", "zip");
-            Harness.Field(form, "clsAmazonS3").GetType().GetField("bucketName", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
-                .SetValue(Harness.Field(form, "clsAmazonS3"), "no-such-bucket");
+            object s3 = Harness.Field(form, "clsAmazonS3");
+            s3.GetType().GetField("bucketName", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(s3, "no-such-bucket");
 
             form.CheckFailureUpload();
 
