@@ -896,9 +896,9 @@ namespace OnlineBackUpE
         #region Ms Access
         private async Task findSchoolDbAccess(string filename)
         {
+            OleDbConnection conn = null;
             try
             {
-                OleDbConnection conn = null;
                 conn = Obj.setConnection(filename + "\\" + AccessDbName);
                 conn.Open();
                 string qry = "SELECT Description FROM AcademicYear WHERE AcademicYearID = (SELECT MAX(AcademicYearID) FROM AcademicYear)";
@@ -955,9 +955,12 @@ namespace OnlineBackUpE
             }
             catch (Exception ex)
             {
-
+                WriteToFile("Error in Access BackUp : " + ex.Message);
             }
-
+            finally
+            {
+                if (conn != null) conn.Close();
+            }
         }
 
         #endregion Ms Access

@@ -62,5 +62,17 @@ namespace OnlineBackUpE.Tests
             Assert.True(File.Exists(form.ZipBackUp + "\\Library.Zip"));
             Assert.Empty(Harness.Keys());
         }
+
+        [Fact]
+        public void AccessModuleFailureIsLogged()
+        {
+            Harness.Settings();
+            Harness.Module(1, "School", dbPath: "NoSuchFolder");
+            frmGoogleUpload form = new frmGoogleUpload();
+
+            string logged = Harness.Logged(() => form.process().Wait());
+
+            Assert.Contains("Access", logged);
+        }
     }
 }

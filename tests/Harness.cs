@@ -38,9 +38,19 @@ namespace OnlineBackUpE.Tests
             }
         }
 
-        public static void Module(int moduleId, string driveFolder, string activeStatus = "Y")
+        public static void Module(int moduleId, string driveFolder, string activeStatus = "Y", string dbPath = "")
         {
-            Sql("GoogleDrive", "INSERT INTO ModuleSettings VALUES (" + moduleId + ", " + moduleId + ", '" + driveFolder + "', '', '" + Server + "', '" + activeStatus + "', 1)");
+            Sql("GoogleDrive", "INSERT INTO ModuleSettings VALUES (" + moduleId + ", " + moduleId + ", '" + driveFolder + "', '" + dbPath + "', '" + Server + "', '" + activeStatus + "', 1)");
+        }
+
+        public static readonly string Log = AppDomain.CurrentDomain.BaseDirectory + "\\Logs\\ServiceLog_" + DateTime.Now.Date.ToShortDateString().Replace('/', '_') + ".txt";
+
+        //What the program logs while the action runs
+        public static string Logged(Action action)
+        {
+            long length = File.Exists(Log) ? new FileInfo(Log).Length : 0;
+            action();
+            return File.ReadAllText(Log).Substring((int)length);
         }
 
         //The tables and rows that the modules' queries read: School 2026-2027, Accounts company ACME, Store company SHOP, Private College PVT2627

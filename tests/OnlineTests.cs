@@ -13,13 +13,11 @@ namespace OnlineBackUpE.Tests
             Harness.Module(6, "Payroll");
             Harness.EmptyBucket();
             frmGoogleUpload form = Harness.FormWithOrgId();
-            string log = AppDomain.CurrentDomain.BaseDirectory + "\\Logs\\ServiceLog_" + DateTime.Now.Date.ToShortDateString().Replace('/', '_') + ".txt";
-            long logLength = File.Exists(log) ? new FileInfo(log).Length : 0;
 
-            form.process().Wait();
+            string logged = Harness.Logged(() => form.process().Wait());
 
             Assert.Equal(new[] { "1001/PayrollDaily/SALARY.Zip", "1001/PayrollMonthly/SALARY.Zip", "1001/PayrollWeekly/SALARY.Zip" }, Harness.Keys());
-            Assert.Contains("{\"OrgId\": \"1001\", \"date\": \"" + DateTime.Now.ToString("ddMMyyyy") + "\"}", File.ReadAllText(log).Substring((int)logLength));
+            Assert.Contains("{\"OrgId\": \"1001\", \"date\": \"" + DateTime.Now.ToString("ddMMyyyy") + "\"}", logged);
 
             Harness.EmptyBucket();
             form.process().Wait();
