@@ -136,6 +136,7 @@ namespace OnlineBackUpE
             {
                 Svalue = rdr["SValue"].ToString();
             }
+            rdr.Close();
             return Svalue;
         }
         #endregion Form events
@@ -725,6 +726,7 @@ namespace OnlineBackUpE
             {
                 desc = rdr["Description"].ToString();//SCHOOL1314.Zip
             }
+            rdr.Close();
             string[] words = desc.Split('-');//13-14
             string DBName = "SCHOOL" ;
             DBName = DBName + words[0].Remove(0, 2) + words[1].Remove(0, 2);
@@ -740,6 +742,7 @@ namespace OnlineBackUpE
                 string DbName = "SCHOOL" + words2[0].Remove(0, 2) + words2[1].Remove(0, 2) + ".Zip";
                 clsAmazonS3.getPreviousYearSchool(DbName);
             }
+            rdr1.Close();
             await Zip(schoolDb, DBName);
         }
         private async Task findCompanyDBaccounts(string SQlServerName)
@@ -874,6 +877,7 @@ namespace OnlineBackUpE
             {
                 CurrentDbName = rdr["DBName"].ToString();
             }
+            rdr.Close();
             DBobj.getSqlConnection(SQlServerName, CurrentDbName);
             DBobj.Backup(BakFolder, CurrentDbName);
 
@@ -887,6 +891,7 @@ namespace OnlineBackUpE
                 FlDb = rdr1["DBName"].ToString() + ".Zip";
                 clsAmazonS3.getPreviousYearPvtCollege(FlDb);
             }
+            rdr1.Close();
             await Zip(CurrentDbPath, CurrentDbName);
 
         }
