@@ -241,7 +241,7 @@ namespace OnlineBackUpE
                         URLString = URLString.Trim();
                         WebClient wb = new WebClient();
 
-                        var json = new WebClient().DownloadString(URLString);
+                        var json = wb.DownloadString(URLString);
                         wb.Dispose();
 
                         var results = JsonConvert.DeserializeObject<AMC[]>(json);
@@ -514,7 +514,7 @@ namespace OnlineBackUpE
                             Url = Uri.EscapeUriString(Url);
                              
                             WebClient wb = new WebClient();
-                            var json = new WebClient().DownloadString(Url);
+                            var json = wb.DownloadString(Url);
                             WriteToFile(json);
                             wb.Dispose();
                             //*******API HIT Request
