@@ -985,6 +985,8 @@ namespace OnlineBackUpE
                 {
                     File.Delete(compFilePath);
                 }
+                //Read the file bytes before the package is opened
+                Byte[] bites = System.IO.File.ReadAllBytes(folderToZip);
                 Package package = Package.Open(@compFilePath, FileMode.OpenOrCreate, FileAccess.ReadWrite);
 
                 //File String handling
@@ -994,8 +996,7 @@ namespace OnlineBackUpE
                 string contentType = "application/zip";//content type generic type also
                 //Next, invoke the Package.CreatePart method that creates a new package part
                 PackagePart packagePartDocument = package.CreatePart(partUriDocument, contentType, CompressionOption.Normal);
-                //Read the file bytes and write them into the new package part
-                Byte[] bites = System.IO.File.ReadAllBytes(folderToZip);
+                //Write the file bytes into the new package part
                 packagePartDocument.GetStream().Write(bites, 0, bites.Length);
                 //Finalluy we need to close the package to free resources
                 package.Close();
