@@ -964,7 +964,10 @@ namespace OnlineBackUpE
             }
             finally
             {
-                if (conn != null) conn.Close();
+                if (conn != null)
+                {
+                    conn.Close();
+                }
             }
         }
 

@@ -43,14 +43,13 @@ namespace OnlineBackUpE.Tests
             Sql("GoogleDrive", "INSERT INTO ModuleSettings VALUES (" + moduleId + ", " + moduleId + ", '" + driveFolder + "', '" + dbPath + "', '" + Server + "', '" + activeStatus + "', 1)");
         }
 
-        public static readonly string Log = AppDomain.CurrentDomain.BaseDirectory + "\\Logs\\ServiceLog_" + DateTime.Now.Date.ToShortDateString().Replace('/', '_') + ".txt";
-
         //What the program logs while the action runs
         public static string Logged(Action action)
         {
-            long length = File.Exists(Log) ? new FileInfo(Log).Length : 0;
+            string log = AppDomain.CurrentDomain.BaseDirectory + "\\Logs\\ServiceLog_" + DateTime.Now.Date.ToShortDateString().Replace('/', '_') + ".txt";
+            long length = File.Exists(log) ? new FileInfo(log).Length : 0;
             action();
-            return File.ReadAllText(Log).Substring((int)length);
+            return File.ReadAllText(log).Substring((int)length);
         }
 
         //The tables and rows that the modules' queries read: School 2026-2027, Accounts company ACME, Store company SHOP, Private College PVT2627
