@@ -602,9 +602,8 @@ namespace OnlineBackUpE
             try
             {
                 
-                         string folderId = id;
-                         SubFolderId = folderId;
-                         return SubFolderId;
+                SubFolderId = id;
+                return SubFolderId;
                
             }
             catch (Exception ex)
@@ -650,12 +649,11 @@ namespace OnlineBackUpE
             //if Module Is School
             if (ModuleName.ToUpper() == "SCHOOL")
             {
-                string serverName = SQlServerName;
-                DBobj.getSqlConnection(serverName, "Register");
+                DBobj.getSqlConnection(SQlServerName, "Register");
                 DBobj.Backup(BakFolder, "Register");
                 string Yfile = BakFolder + "\\" + "Register.bak";
                 await Zip(Yfile, "Register");
-                await FindSchoolDB(serverName);
+                await FindSchoolDB(SQlServerName);
             }
             else if(ModuleName.ToUpper() == "ACCOUNTS")
             {
@@ -837,24 +835,21 @@ namespace OnlineBackUpE
         }
         private async Task findCollegeDB(string SqlServerName)
         {
-            string SQlServerName = SqlServerName;
-            DBobj.getSqlConnection(SQlServerName, "College");
+            DBobj.getSqlConnection(SqlServerName, "College");
             DBobj.Backup(BakFolder, "College");
             string Yfile = BakFolder + "\\" + "College.bak";
             await Zip(Yfile, "College");
         }
         private async Task findLibrary(string SqlServerName)
         {
-            string SQlServerName = SqlServerName;
-            DBobj.getSqlConnection(SQlServerName, "Library");
+            DBobj.getSqlConnection(SqlServerName, "Library");
             DBobj.Backup(BakFolder, "Library");
             string Yfile = BakFolder + "\\" + "Library.bak";
             await Zip(Yfile, "Library");
         }
         private async Task findSalaryDB(string SqlServerName)
         {
-            string SQlServerName = SqlServerName;
-            DBobj.getSqlConnection(SQlServerName, "SALARY");
+            DBobj.getSqlConnection(SqlServerName, "SALARY");
             DBobj.Backup(BakFolder, "SALARY");
             string Yfile = BakFolder + "\\" + "SALARY.bak";
             await Zip(Yfile, "SALARY");
@@ -980,7 +975,6 @@ namespace OnlineBackUpE
             try
             {
                 createAmazonFileKey = FileName + ".Zip";
-                string folderToZip = filePath;
                 string compFilePath = "";
 
                 compFilePath = ZipBackUp + "\\" + FileName + ".Zip";
@@ -989,11 +983,11 @@ namespace OnlineBackUpE
                     File.Delete(compFilePath);
                 }
                 //Read the file bytes before the package is opened
-                Byte[] bites = System.IO.File.ReadAllBytes(folderToZip);
+                Byte[] bites = System.IO.File.ReadAllBytes(filePath);
                 Package package = Package.Open(@compFilePath, FileMode.OpenOrCreate, FileAccess.ReadWrite);
 
                 //File String handling
-                string fullpath = folderToZip.Replace(" ", "_");
+                string fullpath = filePath.Replace(" ", "_");
 
                 System.Uri partUriDocument = new Uri("/" + System.IO.Path.GetFileName(@fullpath), UriKind.Relative);
                 string contentType = "application/zip";//content type generic type also
@@ -1053,10 +1047,9 @@ namespace OnlineBackUpE
             {
                 string LiveServer = getRegistry("LIVE_SERVER","");
                 string timeNow = DateTime.Now.ToString("HH:mm");
-                string backUpTime1 = BackUpTime1;
                 if (prevtime != timeNow)
                 {
-                if (timeNow == backUpTime1 || timeNow == BackUpTime2)
+                if (timeNow == BackUpTime1 || timeNow == BackUpTime2)
                 {
                     //Get AMC Status
                     if (LiveServer == "TRUE")
