@@ -577,7 +577,6 @@ namespace OnlineBackUpE
         {
             try
             {
-                ListViewItem lstUploads = new ListViewItem();
                 bool netStatus = checkNetwork();
                 WriteToFile("Network Checking:" + netStatus + "");
                 if (netStatus == true)
@@ -865,7 +864,6 @@ namespace OnlineBackUpE
             string CurrentDbName = "";
             string CurrentDbPath = "";
             string prevDbname = "";
-            string FlDb = "";
             qry = "SELECT DBName FROM AcademicYear WHERE AcademicYearID = (SELECT MAX(AcademicYearID) FROM AcademicYear);";
             SqlDataReader rdr = DBobj.SelectQry(qry, SQlServerName, "PRIVATECOLLEGEREGISTER");
             while (rdr.Read())
@@ -883,8 +881,8 @@ namespace OnlineBackUpE
             SqlDataReader rdr1 = DBobj.SelectQry(qry, SQlServerName, "PRIVATECOLLEGEREGISTER");
             while (rdr1.Read())
             {
-                FlDb = rdr1["DBName"].ToString() + ".Zip";
-                clsAmazonS3.getPreviousYearPvtCollege(FlDb);
+                prevDbname = rdr1["DBName"].ToString() + ".Zip";
+                clsAmazonS3.getPreviousYearPvtCollege(prevDbname);
             }
             rdr1.Close();
             await Zip(CurrentDbPath, CurrentDbName);
