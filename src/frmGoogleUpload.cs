@@ -487,7 +487,7 @@ namespace OnlineBackUpE
             {
                 date = date.AddDays(1);
             }
-            return (int)Math.Truncate((double)date.Subtract(beginningOfMonth).TotalDays / 7f) + 1;
+            return (int)Math.Truncate(date.Subtract(beginningOfMonth).TotalDays / 7f) + 1;
         }
         //Main Process to upload
         //-------------------------------------*********************************----------------------------------------------
@@ -982,12 +982,12 @@ namespace OnlineBackUpE
                 }
                 //Read the file bytes before the package is opened
                 Byte[] bites = System.IO.File.ReadAllBytes(filePath);
-                Package package = Package.Open(@compFilePath, FileMode.OpenOrCreate, FileAccess.ReadWrite);
+                Package package = Package.Open(compFilePath, FileMode.OpenOrCreate, FileAccess.ReadWrite);
 
                 //File String handling
                 string fullpath = filePath.Replace(" ", "_");
 
-                System.Uri partUriDocument = new Uri("/" + System.IO.Path.GetFileName(@fullpath), UriKind.Relative);
+                System.Uri partUriDocument = new Uri("/" + System.IO.Path.GetFileName(fullpath), UriKind.Relative);
                 string contentType = "application/zip";//content type generic type also
                 //Next, invoke the Package.CreatePart method that creates a new package part
                 PackagePart packagePartDocument = package.CreatePart(partUriDocument, contentType, CompressionOption.Normal);
