@@ -72,7 +72,7 @@ namespace OnlineBackUpE.Tests
 
             string logged = Harness.Logged(() => form.process().Wait());
 
-            Assert.Contains("Access", logged);
+            Assert.Contains("Error in Access BackUp : ", logged);
         }
     }
 }
